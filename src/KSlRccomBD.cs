@@ -67,11 +67,10 @@ namespace KSlRccomBD
                 vntData = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 return vntData == null ? DBNull.Value : vntData;
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
                 InicializaServer();
-                vntData = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return vntData == null ? DBNull.Value : vntData;
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {
@@ -303,13 +302,13 @@ namespace KSlRccomBD
             {
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException ex)
             {
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (Exception ex)
             {
@@ -502,13 +501,10 @@ namespace KSlRccomBD
                 pDataOUT = p_array_out;
                 return result;
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
                 InicializaServer();
-                p_array_in = (object[])pDataIN;
-                result = this.com.EjecutarSQL(p_array_in, out p_array_out, out pStError);
-                pDataOUT = p_array_out;
-                return result;
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {

@@ -80,12 +80,17 @@ namespace KSlRccomBD.Tests
         }
 
         [Fact]
-        public void ProgramLoginWithEmptyUserReturnsOneAndTheErrorText()
+        public void ProgramLoginFailureReturnsOneAndTheErrorText()
         {
             object dataOut;
             string error;
             Assert.Equal(1, com.ProgramLogin(new object[] { "" }, out dataOut, out error));
             Assert.Equal("Usuario no indicado", error);
+
+            host.Close();
+            host = AppServer.AppServer.Open(port);
+            Assert.Equal(1, com.ProgramLogin(new object[] { "ana" }, out dataOut, out error));
+            Assert.NotEqual("", error);
         }
 
         [Fact]
@@ -232,10 +237,18 @@ namespace KSlRccomBD.Tests
             object parameters = "";
             Assert.Equal(new byte[] { 4, 2 }, GetRecords("reconexion", out recsOut, ref parameters));
 
+            // Mono reports a dropped session as a timeout: updates and SQL the server may have carried out are
+            // not sent again, the caller is told and the session is re-opened for the next call.
+            host.Close();
+            host = AppServer.AppServer.Open(port);
+            Assert.Contains("TimeoutException", Assert.Throws<COMException>(() => Apply("reconexion", new byte[] { 5 })).Message);
+            Assert.Equal(new byte[] { 4, 2 }, GetRecords("reconexion", out recsOut, ref parameters));
+
             host.Close();
             host = AppServer.AppServer.Open(port);
             object dataOut;
             string error;
+            Assert.Contains("TimeoutException", Assert.Throws<COMException>(() => com.EjecutarSQL(new object[] { "SELECT 2" }, out dataOut, out error)).Message);
             Assert.Equal(0, com.EjecutarSQL(new object[] { "SELECT 2" }, out dataOut, out error));
         }
 
