@@ -7,7 +7,7 @@ namespace KSlRccomBD
     [Guid("FA52057F-AA43-474E-AD7F-C1D4BD5394FB")]
     public interface IKSlRccom
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();

@@ -22,12 +22,12 @@ namespace KSlRccomBD
         object g_data_in;
         object g_data_out;
         string g_Txterror;
-        string g_valueA;
-        string g_valueB;
+        string g_host;
+        string g_port;
 
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
 
             if (this.ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
@@ -35,12 +35,12 @@ namespace KSlRccomBD
             }
         }
         #region Midas.IAppServer Members
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
 
-            ServiceWrapper<IKSlRccomWCF> serviceWrapper = new ServiceWrapper<IKSlRccomWCF>(valueA, valueB);
+            ServiceWrapper<IKSlRccomWCF> serviceWrapper = new ServiceWrapper<IKSlRccomWCF>(host, port);
             this.com = serviceWrapper.Channel;
         }
 
