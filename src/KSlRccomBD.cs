@@ -85,7 +85,7 @@ namespace KSlRccomBD
             if (Params is DBNull) Params = "";
 
             object[] vntData;
-            if (Params is object[] && !(Params is DBNull))
+            if (Params is object[])
             {
                 vntData = (object[])Params;
             }
@@ -430,8 +430,7 @@ namespace KSlRccomBD
             try
             {
                 object[] p_array_in = (object[])pDataIN;
-                int result = this.com.GenerarRMT(p_array_in);
-                return result;
+                return this.com.GenerarRMT(p_array_in);
             }
             catch (FaultException ex)
             {
