@@ -9,7 +9,7 @@ using Xunit;
 namespace KSlRccomBD.Tests
 {
     // Each test hosts the application server's stand-in on its own loopback port and goes through
-    // KSlRccom as a MIDAS client does: Set_Appserver, ProgramLogin, then the job.
+    // KSlRccom as a MIDAS client does: Set_Appserver, ProgramLogin, then the call under test.
     public class KSlRccomTests : IDisposable
     {
         readonly int port = FreePort();
